@@ -103,7 +103,7 @@ namespace DecodeChip_MBI5986ND
                 Package.DataFour = new byte[] { para};
                 Package.Offset = 398;
                 Package.SleepTime = 0;
-                packages.Add((TSource)(object)Nova.PDLayer.Plugins.ChipCommon.Abstracts.CodeChipAbstract.GetPackage<PackageRequest>(Package));
+                packages.Add((TSource)(object)CodeChipAbstract.GetPackage<PackageRequest>(Package));
             }
             else if (typeof(TSource) == typeof(PDLayer.Bin.Block))
             {
@@ -145,8 +145,7 @@ namespace DecodeChip_MBI5986ND
             {
               new Tuple<int, int, int>(0x03,0X00,l),
             };
-            string RamData = CodeChipAbstract.DecodeScanboardData(DataSource, PosChange);
-            ramTable = RamData;
+            ramTable = CodeChipAbstract.DecodeScanboardData(DataSource, PosChange);
         }
 
         private void InitItemSource()
