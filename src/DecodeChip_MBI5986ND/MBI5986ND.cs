@@ -136,14 +136,14 @@ namespace DecodeChip_MBI5986ND
         private void UpdateCabaplity()
         {
             if (EliminateShortCircuitLevel == null) return;
-            int l = EliminateShortCircuitLevel.Key;
+            int level = EliminateShortCircuitLevel.Key;
 
             Byte[] DataSource = { 0x00, 0x02, 0x00, 0x00, 0x00, 0x04, 0x05, 0x00, 0x08,
             };
 
             List<Tuple<int, int, int>> PosChange = new List<Tuple<int, int, int>>()
             {
-              new Tuple<int, int, int>(0x03,0X00,l),
+              new Tuple<int, int, int>(0x03,0X00,level),
             };
             ramTable = CodeChipAbstract.DecodeScanboardData(DataSource, PosChange);
         }
